@@ -1,0 +1,12 @@
+namespace GenICamFwUpdateGui.Models
+{
+    /// <summary>
+    /// The vendor, model and version a package targets.
+    /// </summary>
+    interface ICondition
+    {
+        string DeviceVenderName { get; }
+        string DeviceModelName { get; }
+        string DeviceVersion { get; }
+    }
+}

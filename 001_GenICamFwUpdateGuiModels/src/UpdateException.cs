@@ -1,0 +1,16 @@
+using System;
+
+namespace GenICamFwUpdateGui.Models
+{
+    /// <summary>
+    /// Thrown by a step to stop a camera's run; Progress names the step that failed.
+    /// </summary>
+    class UpdateException : Exception
+    {
+        public UpdateException(UpdatePrpgress progress) 
+        { 
+            Progress = progress; 
+        }
+        public UpdatePrpgress Progress { get; }
+    }
+}
