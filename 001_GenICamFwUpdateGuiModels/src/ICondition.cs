@@ -5,7 +5,7 @@ namespace GenICamFwUpdateGui.Models
     /// </summary>
     interface ICondition
     {
-        string DeviceVenderName { get; }
+        string DeviceVendorName { get; }
         string DeviceModelName { get; }
         string DeviceVersion { get; }
     }

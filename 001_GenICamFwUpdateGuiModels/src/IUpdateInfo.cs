@@ -8,6 +8,6 @@ namespace GenICamFwUpdateGui.Models
         string Description { get; }
         string Version { get; }
         string ReleaseNotes { get; }
-        string ReleaseNotesURL { get; }
+        string ReleaseNotesUrl { get; }
     }
 }

@@ -3,7 +3,6 @@ using Reactive.Bindings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Documents;
 using System.Threading.Tasks;
 using System.Collections.Specialized;
 

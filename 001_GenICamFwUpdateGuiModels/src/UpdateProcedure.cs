@@ -3,7 +3,6 @@ using NLog;
 using System.Threading;
 using System;
 using System.Threading.Tasks;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace GenICamFwUpdateGui.Models
 {
@@ -34,7 +33,7 @@ namespace GenICamFwUpdateGui.Models
             string cid = updateTargetInfo.CameraInfo.ConnectionID;
             string gufPath = updateTargetInfo.GufFileInfo.LocationPath;
 
-            _updator = new GenICamUpdate(ref cid, ref gufPath);
+            _updator = new GenICamUpdate(in cid, in gufPath);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using GenICamFwUpdateGui.Models;
 using System.Collections.Generic;
 
 namespace LibZenvobexBase2Cs {
@@ -5,7 +6,7 @@ namespace LibZenvobexBase2Cs {
     /// Device conditions an update lists for a target camera. Absent keys leave a field as the
     /// empty string.
     /// </summary>
-    public class Condition {
+    public class Condition : ICondition {
         public string DeviceVendorName { get; } = string.Empty;
 
         public string DeviceModelName { get; } = string.Empty;

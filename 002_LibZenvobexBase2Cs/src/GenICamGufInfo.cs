@@ -125,7 +125,7 @@ namespace LibZenvobexBase2Cs {
             for (ushort update_idx = 0; update_idx < updates; update_idx++) {
                 var info = new Info(CreateInfoEntry(update_idx));
                 var cond = new Condition(CreateConditions(update_idx));
-                var update = new Update(info, cond);
+                var update = new Update(info, cond, _gufPath);
                 gufinfo.AddUpdate(update);
             }
 

@@ -1,3 +1,4 @@
+using GenICamFwUpdateGui.Models;
 using System;
 using System.Runtime.InteropServices;
 
@@ -5,7 +6,7 @@ namespace LibZenvobexBase2Cs {
     /// <summary>
     /// Wraps one native update session for a connected camera and update file.
     /// </summary>
-    public class GenICamUpdate {
+    public class GenICamUpdate : IUpdatableChecker {
         private IntPtr updator;
 
         [DllImport("libZenvobexBase2.dll", CallingConvention = CallingConvention.Cdecl)]

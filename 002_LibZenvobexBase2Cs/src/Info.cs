@@ -1,3 +1,4 @@
+using GenICamFwUpdateGui.Models;
 using System.Collections.Generic;
 
 namespace LibZenvobexBase2Cs {
@@ -5,7 +6,7 @@ namespace LibZenvobexBase2Cs {
     /// Read-only view of one update's release entries. A field whose key is absent keeps the empty
     /// string, never null.
     /// </summary>
-    public class Info {
+    public class Info : IUpdateInfo {
         public string Description { get; } = string.Empty;
         public string Version { get; } = string.Empty;
         public string VersionStyle { get; } = string.Empty;
