@@ -31,7 +31,9 @@ namespace GenICamFwUpdateGui.Models
 
             foreach (var gufPath in gufPaths)
             {
-                foreach (var update in new GenICamGufInfo(gufPath).GetInfo().Updates)
+                using var gufInfo = new GenICamGufInfo(gufPath);
+
+                foreach (var update in gufInfo.GetInfo().Updates)
                 {
                     if (IsMatch(update.Condition.DeviceModelName, cameraInfo.DeviceModelName)
                         && IsMatch(update.Condition.DeviceVersion, cameraInfo.DeviceVersion))

@@ -43,7 +43,8 @@ namespace GenICamFwUpdateGui.Models
 
         /// <summary>
         /// Only UpdateException is caught; anything else leaves Status as it was and propagates to
-        /// the caller. Status is cleared on both success and a caught failure.
+        /// the caller. Status is cleared on both success and a caught failure. The native session
+        /// is released in every case.
         /// </summary>
         public int Run()
         {
@@ -61,6 +62,10 @@ namespace GenICamFwUpdateGui.Models
             catch (UpdateException ex)
             {
                 s_logger.Error("Failed to update({})", ex.Progress);
+            }
+            finally
+            {
+                _updator.Dispose();
             }
 
             _updateTargetInfo.Status = string.Empty;
@@ -100,8 +105,15 @@ namespace GenICamFwUpdateGui.Models
 
             var t1 = Task.Run(() =>
             {
-                _updator.Update();
-                isFinished = true;
+                try
+                {
+                    _updator.Update();
+                }
+                finally
+                {
+                    // Set on a throw too, so the bar does not wait out the whole timeout.
+                    isFinished = true;
+                }
                 return 0;
             });
 

@@ -5,9 +5,10 @@ using System.Text;
 
 namespace LibZenvobexBase2Cs {
     /// <summary>
-    /// Reads an update file through a native parser handle that lives as long as this object.
+    /// Reads an update file through a native parser handle that lives until Dispose or the
+    /// finalizer releases it.
     /// </summary>
-    public class GenICamGufInfo {
+    public class GenICamGufInfo : IDisposable {
         private IntPtr _parser;
         private readonly string _gufPath;
 
@@ -99,8 +100,8 @@ namespace LibZenvobexBase2Cs {
         );
 
         /// <summary>
-        /// The native parser is created here and released only by the finalizer, so the handle
-        /// stays valid for every GetInfo call.
+        /// The native parser is created here and released by Dispose, or else by the finalizer, so
+        /// the handle stays valid for every GetInfo call until then.
         /// </summary>
         public GenICamGufInfo(string path) {
             _gufPath = path;
@@ -113,6 +114,14 @@ namespace LibZenvobexBase2Cs {
         /// </summary>
         ~GenICamGufInfo() {
             DeleteParser(_parser);
+        }
+
+        /// <summary>
+        /// Releases the native parser and its file at once; GetInfo may not be called after it.
+        /// </summary>
+        public void Dispose() {
+            DeleteParser(_parser);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>

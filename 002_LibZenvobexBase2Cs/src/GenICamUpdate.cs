@@ -6,7 +6,7 @@ namespace LibZenvobexBase2Cs {
     /// <summary>
     /// Wraps one native update session for a connected camera and update file.
     /// </summary>
-    public class GenICamUpdate : IUpdatableChecker {
+    public class GenICamUpdate : IUpdatableChecker, IDisposable {
         private IntPtr updator;
 
         [DllImport("libZenvobexBase2.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -32,11 +32,13 @@ namespace LibZenvobexBase2Cs {
         );
 
         [DllImport("libZenvobexBase2.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         static private extern bool Update(
             IntPtr p
         );
 
         [DllImport("libZenvobexBase2.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         static private extern bool DeviceReset(
             IntPtr p
         );
@@ -59,7 +61,7 @@ namespace LibZenvobexBase2Cs {
         );
 
         /// <summary>
-        /// The native session is created once here and freed only by the finalizer.
+        /// The native session is created once here and freed by Dispose, or else by the finalizer.
         /// </summary>
         public GenICamUpdate(in string connectionId, in string gufPath) {
             updator = GenICamFwupdate(connectionId, gufPath);
@@ -70,6 +72,14 @@ namespace LibZenvobexBase2Cs {
         /// </summary>
         ~GenICamUpdate() {
             DeleteUpdator(updator);
+        }
+
+        /// <summary>
+        /// Frees the native session at once; no method may be called on this object after it.
+        /// </summary>
+        public void Dispose() {
+            DeleteUpdator(updator);
+            GC.SuppressFinalize(this);
         }
 
         public bool IsUpdatable() {

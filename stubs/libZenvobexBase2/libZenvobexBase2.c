@@ -386,7 +386,7 @@ int32_t GetMaximumExecutionTimeoutMs(void *p) {
 }
 
 /* Writes the fitting update: the camera takes the update's Info Version. */
-int32_t Update(void *p) {
+bool Update(void *p) {
     updator_t *updator = p;
     pthread_mutex_lock(&lock);
     camera_t *camera = find_camera(updator->connection_id);
@@ -407,7 +407,7 @@ static bool camera_is_there(void *p) {
     return there;
 }
 
-int32_t DeviceReset(void *p) {
+bool DeviceReset(void *p) {
     return camera_is_there(p);
 }
 
