@@ -7,10 +7,10 @@ namespace GenICamFwUpdateGui.Models
     /// </summary>
     class UpdateException : Exception
     {
-        public UpdateException(UpdatePrpgress progress) 
+        public UpdateException(UpdateProgress progress) 
         { 
             Progress = progress; 
         }
-        public UpdatePrpgress Progress { get; }
+        public UpdateProgress Progress { get; }
     }
 }

@@ -9,7 +9,7 @@ namespace GenICamFwUpdateGui.Models
     /// <summary>
     /// The step an update was in when it failed, carried by UpdateException.
     /// </summary>
-    enum UpdatePrpgress
+    enum UpdateProgress
     {
         CheckUpdatable,
         Writing,
@@ -57,7 +57,7 @@ namespace GenICamFwUpdateGui.Models
                 Thread.Sleep(Wait);
 
                 DeviceReset();
-                CheckUpdateRestlt();               
+                CheckUpdateResult();               
             }
             catch (UpdateException ex)
             {
@@ -88,7 +88,7 @@ namespace GenICamFwUpdateGui.Models
             if (!isUpdatable)
             {
                 _updateTargetInfo.UpdateResult = "Failed";
-                throw new UpdateException(UpdatePrpgress.CheckUpdatable);
+                throw new UpdateException(UpdateProgress.CheckUpdatable);
             }
         }
 
@@ -143,7 +143,7 @@ namespace GenICamFwUpdateGui.Models
         /// </summary>
         void DeviceReset()
         {
-            int waitToRebootMs = _updator.GetDiscoveryDelayMsAfterReset(); ;
+            int waitToRebootMs = _updator.GetDiscoveryDelayMsAfterReset();
 
             s_logger.Info("[{}] Device reset. Wait {}ms to reboot.", _updateTargetInfo, waitToRebootMs);
 
@@ -168,16 +168,16 @@ namespace GenICamFwUpdateGui.Models
         /// <summary>
         /// Asks the device whether the update took and records Succeed or Failed.
         /// </summary>
-        void CheckUpdateRestlt()
+        void CheckUpdateResult()
         {
             _updateTargetInfo.Progress = 0;
             _updateTargetInfo.Status = "Check update result";
 
-            var IsSucceed = _updator.IsSucceed();
+            var isSucceed = _updator.IsSucceed();
 
-            s_logger.Info("[{}] Check update result({}).", _updateTargetInfo, IsSucceed);
+            s_logger.Info("[{}] Check update result({}).", _updateTargetInfo, isSucceed);
 
-            _updateTargetInfo.UpdateResult = IsSucceed? "Succeed": "Failed";
+            _updateTargetInfo.UpdateResult = isSucceed? "Succeed": "Failed";
         }
     }
 }
