@@ -152,14 +152,14 @@ namespace LibZenvobexBase2Cs {
                 var keyLength = GetInfoEntryKeyLength(_parser, updateIdx, entry_idx);
                 // A zero length gives an empty array, which decodes to the empty string.
                 var keyBuffer = new byte[keyLength];
-                var keyResult = GetInfoEntryKey(_parser, updateIdx, entry_idx, keyBuffer);
+                GetInfoEntryKey(_parser, updateIdx, entry_idx, keyBuffer);
                 // The whole buffer is decoded, so any terminator the native side writes becomes
                 // part of the key.
                 var key = Encoding.ASCII.GetString(keyBuffer);
 
                 var valueLength = GetInfoEntryValueLength(_parser, updateIdx, entry_idx);
                 var valueBuffer = new byte[valueLength];
-                var valueResult = GetInfoEntryValue(_parser, updateIdx, entry_idx, valueBuffer);
+                GetInfoEntryValue(_parser, updateIdx, entry_idx, valueBuffer);
                 var value = Encoding.ASCII.GetString(valueBuffer);
 
                 // Dictionary.Add throws ArgumentException if the same key appears twice within one
@@ -178,12 +178,12 @@ namespace LibZenvobexBase2Cs {
             for (UInt16 entry_idx = 0; entry_idx < entry_counts; entry_idx++) {
                 var keyLength = GetConditionKeyLength(_parser, updateIdx, entry_idx);
                 var keyBuffer = new byte[keyLength];
-                var keyResult = GetConditionKey(_parser, updateIdx, entry_idx, keyBuffer);
+                GetConditionKey(_parser, updateIdx, entry_idx, keyBuffer);
                 var key = Encoding.ASCII.GetString(keyBuffer);
 
                 var valueLength = GetConditionValueLength(_parser, updateIdx, entry_idx);
                 var valueBuffer = new byte[valueLength];
-                var valueResult = GetConditionValue(_parser, updateIdx, entry_idx, valueBuffer);
+                GetConditionValue(_parser, updateIdx, entry_idx, valueBuffer);
                 var value = Encoding.ASCII.GetString(valueBuffer);
 
                 // Throws on a duplicate condition key within one update.

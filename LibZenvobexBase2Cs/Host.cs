@@ -93,7 +93,7 @@ namespace LibZenvobexBase2Cs {
                     // string.
                     var len = GetCameraInfoValueLength(idx, key);
                     var buffer = new byte[len];
-                    var res = GetCameraInfoValue(idx, key, buffer);
+                    GetCameraInfoValue(idx, key, buffer);
                     // The whole buffer is decoded, so any terminator in the returned bytes stays
                     // in the string.
                     kvals[key] = Encoding.ASCII.GetString(buffer);
@@ -102,20 +102,9 @@ namespace LibZenvobexBase2Cs {
                 // The returned result code is not checked, so if the call fails, type keeps
                 // whatever the out parameter holds.
                 GetCameraType(idx, out var type);
-                {
-                    var ConnectionID = kvals["ConnectionID"];
-                    var ModelName = kvals["ModelName"];
-                    // Reads the "SerialNumber" entry written by the loop, not the "SerialNo" entry
-                    // in the initializer.
-                    var SerialNo = kvals["SerialNumber"];
-                    var Version = kvals["Version"];
-                    var VenderName = kvals["VenderName"];
-                    var MacAddress = kvals["MacAddress"];
-
-                    var cam = new CameraInfo(ConnectionID, ModelName, SerialNo, Version, VenderName, MacAddress, type);
-                    
-                    camList.Add(cam);
-                }
+                // Reads the "SerialNumber" entry written by the loop, not the "SerialNo" entry in the
+                // initializer.
+                camList.Add(new CameraInfo(kvals["ConnectionID"], kvals["ModelName"], kvals["SerialNumber"], kvals["Version"], kvals["VenderName"], kvals["MacAddress"], type));
             }
 
             return camList;

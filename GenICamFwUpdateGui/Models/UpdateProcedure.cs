@@ -134,7 +134,7 @@ namespace GenICamFwUpdateGui.Models
             }).Wait();
 
             // Waits for the write to finish and rethrows any exception from Update.
-            var completeCode = t1.Result;
+            t1.Wait();
         }
 
         /// <summary>
