@@ -114,7 +114,6 @@ namespace GenICamFwUpdateGui.Models
                     // Set on a throw too, so the bar does not wait out the whole timeout.
                     isFinished = true;
                 }
-                return 0;
             });
 
             Task.Run(async () =>
